@@ -67,11 +67,10 @@ namespace LMControlV2
 
         /// <summary>
         /// File format: the ident byte followed by the settings bytes, with no checksum.
-        /// OpenOrCreate does not truncate the file, so a longer old file keeps its trailing bytes.
         /// </summary>
         public void writeConfig(String path)
         {
-            BinaryWriter writer = new BinaryWriter(new FileStream(path, FileMode.OpenOrCreate));
+            BinaryWriter writer = new BinaryWriter(new FileStream(path, FileMode.Create));
             writer.Write(getInfo().getIdent());
             byte[] b = config.getAsByteList(getInfo()).ToArray<byte>();
             writer.Write(b, 0, b.Length);

@@ -56,9 +56,8 @@ namespace LMControlV2
         }
 
         /// <summary>
-        /// Packs characters 8 at a time, most significant bit first. An empty string throws on
-        /// chars[0]. If the string runs out, the last partial byte is not shifted to the left and
-        /// any following bytes stay 0.
+        /// Packs characters 8 at a time, most significant bit first. Bits past the end of the
+        /// string count as 0, so an empty string gives all 0.
         /// </summary>
         private static byte[] stringToBytes(string s, int bytecount)
         {
@@ -73,12 +72,8 @@ namespace LMControlV2
                 for (int bit = 0; bit < 8; bit++)
                 {
                     curbyte <<= 1;
-                    if (chars[pos] == '1') curbyte++;
+                    if (pos < chars.Length && chars[pos] == '1') curbyte++;
                     pos++;
-                    if (pos > chars.Length - 1)
-                    {
-                        break;
-                    }
                 }
                 data[b] = curbyte;
             }
