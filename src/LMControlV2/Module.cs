@@ -87,7 +87,7 @@ namespace LMControlV2
             byte ident = 0;
             try
             {
-                BinaryReader reader = new BinaryReader(new FileStream(path, FileMode.Open));
+                using BinaryReader reader = new BinaryReader(new FileStream(path, FileMode.Open));
                 ident = reader.ReadByte();
                 ModuleInfo newinfo = finder.find(ident);
                 byte[] b = new byte[newinfo.getDataCount()];
@@ -126,17 +126,17 @@ namespace LMControlV2
                 byte ident = d[0];
                 // The ident has to be resolved before the length check, because the expected
                 // length depends on the module.
-                this.info = finder.find(ident);
+                ModuleInfo newinfo = finder.find(ident);
 
                 //then command bytes for channels, + 2 for ident and checksum
-                int expLen = info.getDataCount() + 2;
+                int expLen = newinfo.getDataCount() + 2;
 
                 if (d.Length != expLen)
                 {
                     throw new ModuleException("Invalid data length (" + expLen + "!=" + d.Length + ")");
                 }
 
-                ChecksumGenerator crc = info.getChecksumGen();
+                ChecksumGenerator crc = newinfo.getChecksumGen();
                 byte exp = d.Last<byte>();
                 List<byte> testcrc = d.ToList<byte>();
                 testcrc.RemoveAt(testcrc.Count - 1); //remove CRC
@@ -147,6 +147,7 @@ namespace LMControlV2
                 }
 
                 testcrc.RemoveAt(0);
+                this.info = newinfo;
                 config.set(testcrc, this.info);
             }
             catch (ModuleException me)
