@@ -175,9 +175,9 @@ namespace LMControlV2
             {
                 byte[] ret = comm.send(b.ToArray<byte>(), 0, b.Count, cfg);
                 if (ret.Length < 1) throw new ModuleException("No Answer");
-                byte aa = ret[0];
-                if (aa == 0x15) throw new ModuleException("NAK received");
-                else if (aa != 0x06) throw new ModuleException("Invalid answer (" + aa + ")");
+                byte ack = ret[0];
+                if (ack == 0x15) throw new ModuleException("NAK received");
+                else if (ack != 0x06) throw new ModuleException("Invalid answer (" + ack + ")");
             }
             catch (ModuleException me)
             {
@@ -296,9 +296,9 @@ namespace LMControlV2
             {
                 byte[] ret = comm.send(b.ToArray<byte>(), 0, b.Count, cfg);
                 if (ret.Length < 1) throw new ModuleException("No Answer");
-                byte aa = ret[0];
-                if (aa == 0x15) throw new ModuleException("NAK received");
-                else if (aa != 0x06) throw new ModuleException("Invalid answer (" + aa + ")");
+                byte ack = ret[0];
+                if (ack == 0x15) throw new ModuleException("NAK received");
+                else if (ack != 0x06) throw new ModuleException("Invalid answer (" + ack + ")");
             }
             catch (Exception e)
             {
